@@ -190,16 +190,16 @@ namespace ImageMaker
             List<byte> baseIndexList = new List<byte>();
             List<byte> fadeIndexList = new List<byte>();
 
-            for (int BasleScreenY = 0; BasleScreenY < baseBitmap.Height; BasleScreenY++)
+            for (int BaseScreenY = 0; BaseScreenY < baseBitmap.Height; BaseScreenY++)
             {
                 for (int BaseScreenX = 0; BaseScreenX < baseBitmap.Width; BaseScreenX += 2)
                 {
-                    Color color1 = baseBitmap.GetPixel(BaseScreenX, BasleScreenY);
+                    Color color1 = baseBitmap.GetPixel(BaseScreenX, BaseScreenY);
                     Color color2 = color1;
 
                     if (BaseScreenX + 1 < baseBitmap.Width)
                     {
-                        color2 = baseBitmap.GetPixel(BaseScreenX + 1, BasleScreenY);
+                        color2 = baseBitmap.GetPixel(BaseScreenX + 1, BaseScreenY);
                     }
 
                     PaletteEntry entry1 = basePalette.AddColor(color1);
