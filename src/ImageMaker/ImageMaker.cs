@@ -267,8 +267,8 @@ namespace ImageMaker
 
             int screenBufferPosition;
 
-            string bottomFilename = compiledFolder + bmpFilename + ".top.bin";
-            string topFilename = compiledFolder + bmpFilename + ".bottom.bin";
+            string topFilename = compiledFolder + bmpFilename + ".top.bin";
+            string bottomFilename = compiledFolder + bmpFilename + ".bottom.bin";
 
             screenBufferPosition = (96 * 7) * -1;
 
@@ -322,8 +322,8 @@ namespace ImageMaker
             }
             DirHelper.CreateDirectory((new FileInfo(bottomFilename)).Directory.FullName);
 
-            File.WriteAllBytes(bottomFilename, topRenderTo);
-            File.WriteAllBytes(topFilename, bottomRenderTo);
+            File.WriteAllBytes(topFilename, topRenderTo);
+            File.WriteAllBytes(bottomFilename, bottomRenderTo);
         }
 
         public static void CreateTopBottom(string rawFolder, string compiledFolder, string bmpFilename)
