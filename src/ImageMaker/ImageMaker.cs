@@ -82,7 +82,7 @@ namespace ImageMaker
 
             byte[] compiledBytes = new byte[(r9 + 1) * 2048];
 
-            List<byte> UCL_bytes = new List<byte>();
+            List<byte> r12r13Bytes = new List<byte>();
             Int32 VLC = 0;
             Int32 line = 0;
             for (int pattern = 0; pattern < cpcScreenHeightInLines; pattern++)
@@ -96,8 +96,8 @@ namespace ImageMaker
                 byte r13_high = (byte)(r12 + (r13 / 2 >> 8));
                 byte r13_low = (byte)((r13 / 2 & 0b11111111));
 
-                UCL_bytes.Add(r13_high); // because bit0 on r13 is bit7 on r12...
-                UCL_bytes.Add(r13_low);
+                r12r13Bytes.Add(r13_high); // because bit0 on r13 is bit7 on r12...
+                r12r13Bytes.Add(r13_low);
 
                 Int32 destinationOffset = VLC * cpcScreenWidthInBytes + (line * 2048);
                 Int32 sourceOffset = pattern * cpcScreenWidthInBytes;
@@ -119,8 +119,8 @@ namespace ImageMaker
             // Save the R13 and R12 list into 1 file.
             // The R13 values are used in the extended firmware call to setup CRTC.
             // The R12 values are used by the GA to quickly swap screens.
-            String compiledUCLPairsFilename = rawFilename.Replace(".cpcRaw", ".R12R13");
-            File.WriteAllBytes(compiledFolder + compiledUCLPairsFilename, UCL_bytes.ToArray());
+            String compiledR12R13PairsFilename = rawFilename.Replace(".cpcRaw", ".R12R13");
+            File.WriteAllBytes(compiledFolder + compiledR12R13PairsFilename, r12r13Bytes.ToArray());
 
 
             String compiledFullVRAMFilename = rawFilename.Replace(".cpcRaw", ".cpcVRAM");
