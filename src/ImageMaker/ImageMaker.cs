@@ -85,7 +85,7 @@ namespace ImageMaker
             List<byte> r12r13Bytes = new List<byte>();
             Int32 VLC = 0;
             Int32 line = 0;
-            for (int pattern = 0; pattern < cpcScreenHeightInLines; pattern++)
+            for (int sourceLine = 0; sourceLine < cpcScreenHeightInLines; sourceLine++)
             {
                 // Create R12/R13 pairs in VLC screens we're going to save.
                 // Notice the first R13 is always 0.
@@ -100,7 +100,7 @@ namespace ImageMaker
                 r12r13Bytes.Add(r13_low);
 
                 Int32 destinationOffset = VLC * cpcScreenWidthInBytes + (line * 2048);
-                Int32 sourceOffset = pattern * cpcScreenWidthInBytes;
+                Int32 sourceOffset = sourceLine * cpcScreenWidthInBytes;
                 for (int i = 0; i < cpcScreenWidthInBytes; i++)
                 {
                     if (compiledBytes[destinationOffset + i] != 0)
