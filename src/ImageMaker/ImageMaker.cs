@@ -143,7 +143,7 @@ namespace ImageMaker
 
             byte[] bytes = new byte[((bitmap.Width + 1) / 2) * bitmap.Height];
 
-            int skipOffset = 0;
+            int byteIndex = 0;
 
             for (int y = 0; y < bitmap.Height; y++)
             {
@@ -161,7 +161,7 @@ namespace ImageMaker
                     PaletteEntry entry2 = palette.AddColor(color2);
 
                     byte b1 = PixelHelper.ToMode0Byte(entry1.IndexInPalette, entry2.IndexInPalette);
-                    bytes[skipOffset++] = b1;
+                    bytes[byteIndex++] = b1;
                 }
             }
 
