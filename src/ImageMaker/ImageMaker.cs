@@ -183,9 +183,6 @@ namespace ImageMaker
 
             Palette basePalette = new Palette(skipPensInPalette);
             Palette fadePalette = new Palette(skipPensInPalette);
-            Palette finalPalette = new Palette(skipPensInPalette);
-
-            byte[] bytes = new byte[((baseBitmap.Width + 1) / 2) * baseBitmap.Height];
 
             List<byte> baseIndexList = new List<byte>();
             List<byte> fadeIndexList = new List<byte>();
