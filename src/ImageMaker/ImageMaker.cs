@@ -419,7 +419,6 @@ namespace ImageMaker
 
         public static void CreateTopBottomBabyR2(string rawFolder, string compiledFolder, string bmpFilename, Int32 lineWidth = 96)
         {
-            int currentReadPosition = 32;
             Int32 screenBufferPosition;
             byte[] topRenderTo = new byte[16384];
             byte[] bottomRenderTo = new byte[16384];
@@ -434,58 +433,58 @@ namespace ImageMaker
             // Copy every char (8 lines on screen with unrolled CRTC) to their respective location on the screen.
             // Read the chars from top to bottom and left to right.
 
-            Int32 readPosition = (32);
+            Int32 currentReadPosition = (32);
 
             for (int y = 0; y < 18; y++)
             {
-                int scanLine = readPosition;
+                int readPosition = currentReadPosition;
 
                 for (int i = 0; i < 8; i++)
                 {
-                    int readPosition2 = scanLine;
+                    int scanLine = readPosition;
                     for (int j = 0; j < lineWidth; j++)
                     {
                         if (screenBufferPosition >= 0 && screenBufferPosition < buffer.Length)
                         {
                             byte b = buffer[screenBufferPosition];
-                            if (readPosition2 >= 0 && readPosition2 < topRenderTo.Length)
+                            if (scanLine >= 0 && scanLine < topRenderTo.Length)
                             {
-                                topRenderTo[readPosition2] = b;
+                                topRenderTo[scanLine] = b;
                             }
                         }
-                        readPosition2++;
+                        scanLine++;
                         screenBufferPosition++;
                     }
-                    scanLine += 2048;
+                    readPosition += 2048;
                 }
-                readPosition += lineWidth;
+                currentReadPosition += lineWidth;
             }
 
             // reset read position for bottom bottom.
-            readPosition = (0);
+            currentReadPosition = (0);
 
             for (int y = 0; y < 17; y++)
             {
-                int scanLine = readPosition;
+                int readPosition = currentReadPosition;
 
                 for (int i = 0; i < 8; i++)
                 {
-                    int readPosition2 = scanLine;
+                    int scanLine = readPosition;
                     for (int j = 0; j < lineWidth; j++)
                     {
                         if (screenBufferPosition >= 0 && screenBufferPosition < buffer.Length)
                         {
-                            if (readPosition2 >= 0 && readPosition2 < bottomRenderTo.Length)
+                            if (scanLine >= 0 && scanLine < bottomRenderTo.Length)
                             {
-                                bottomRenderTo[readPosition2] = buffer[screenBufferPosition];
+                                bottomRenderTo[scanLine] = buffer[screenBufferPosition];
                             }
                         }
-                        readPosition2++;
+                        scanLine++;
                         screenBufferPosition++;
                     }
-                    scanLine += 2048;
+                    readPosition += 2048;
                 }
-                readPosition += lineWidth;
+                currentReadPosition += lineWidth;
             }
             DirHelper.CreateDirectory((new FileInfo(topFilename)).Directory.FullName);
 
