@@ -433,7 +433,7 @@ namespace ImageMaker
             // Copy every char (8 lines on screen with unrolled CRTC) to their respective location on the screen.
             // Read the chars from top to bottom and left to right.
 
-            Int32 currentReadPosition = (32);
+            Int32 currentReadPosition = 32;
 
             for (int y = 0; y < 18; y++)
             {
@@ -446,10 +446,9 @@ namespace ImageMaker
                     {
                         if (screenBufferPosition >= 0 && screenBufferPosition < buffer.Length)
                         {
-                            byte b = buffer[screenBufferPosition];
                             if (scanLine >= 0 && scanLine < topRenderTo.Length)
                             {
-                                topRenderTo[scanLine] = b;
+                                topRenderTo[scanLine] = buffer[screenBufferPosition];
                             }
                         }
                         scanLine++;
@@ -460,8 +459,8 @@ namespace ImageMaker
                 currentReadPosition += lineWidth;
             }
 
-            // reset read position for bottom bottom.
-            currentReadPosition = (0);
+            // reset read position for bottom.
+            currentReadPosition = 0;
 
             for (int y = 0; y < 17; y++)
             {
